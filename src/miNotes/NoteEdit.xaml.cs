@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 
 using System.Windows.Media;
-using miNotes.Resources;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Runtime.Serialization.Json;
@@ -68,10 +67,12 @@ namespace miNotes
                 StateUtils.RestoreState(this.State, FIELD_NoteNew, "");
                 StateUtils.RestoreState(this.State, FIELD_NoteChanged, "");
                 StateUtils.RestoreState(this.State, FIELD_NoteIndex, "");
-                StateUtils.RestoreFocusState(this.State, FIELD_NoteText);
                 if (FIELD_NoteIndex.Text == "") { index = 0; }
                 else
                 { index = int.Parse(FIELD_NoteIndex.Text); }
+                // Focus runs GotFocus, which writes index into FIELD_NoteIndex, so it comes after the
+                // index is read back.
+                StateUtils.RestoreFocusState(this.State, FIELD_NoteText);
                 
                 // Throws if the list holds fewer notes than the restored index, for example when
                 // it is empty.
