@@ -225,6 +225,10 @@ namespace WindowsPhone
                 }
                 item.RaiseClick();
             }
+            else if (!((FrameworkElement)target).IsVisible)
+            {
+                throw new InvalidOperationException(((FrameworkElement)target).Name + " is not visible");
+            }
             else if (target is TextBox box)
             {
                 box.Focus();

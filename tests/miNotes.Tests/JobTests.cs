@@ -39,11 +39,16 @@ namespace miNotes.Tests
             phone.Type("FIELD_NoteText", "Buy milk");
             Assert.Equal("Buy milk", Text("header"));
             phone.Tap("✓");
+            Assert.Equal(new[] { "Buy milk", "Old note" }, Stored());
             phone.Back();
-
             Assert.Equal("笔记 (   2)", Text("header"));
             Assert.Equal(new[] { "Buy milk", "Old note" }, Items());
-            Assert.Equal(new[] { "Buy milk", "Old note" }, Stored());
+
+            phone.Tap("+");
+            phone.Type("FIELD_NoteText", "Call mom");
+            phone.Tap("header");
+            Assert.Equal("MainPage", Page);
+            Assert.Equal(new[] { "Call mom", "Buy milk", "Old note" }, Stored());
         }
 
         [Fact]
