@@ -163,7 +163,7 @@ namespace WindowsPhone
             RunQueue();
         }
 
-        public void RunQueue()
+        void RunQueue()
         {
             Dispatcher.Current.Run();
         }
