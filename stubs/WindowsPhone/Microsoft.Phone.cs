@@ -26,8 +26,6 @@ namespace Microsoft.Phone.Controls
 
     public enum SupportedPageOrientation
     {
-        Portrait,
-        Landscape,
         PortraitOrLandscape
     }
 
