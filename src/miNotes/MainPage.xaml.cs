@@ -385,7 +385,7 @@ namespace miNotes
                 //Refresh control
                 StateUtils.RestoreState(State, noteList);
                 StateUtils.RestoreFocusState(State, SearchBox);
-                StateUtils.PreserveFocusState(State, SearchBoxWatermark);
+                StateUtils.RestoreFocusState(State, SearchBoxWatermark);
             }
         }
         #endregion

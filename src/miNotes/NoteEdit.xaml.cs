@@ -74,15 +74,13 @@ namespace miNotes
                 // index is read back.
                 StateUtils.RestoreFocusState(this.State, FIELD_NoteText);
                 
-                // Throws if the list holds fewer notes than the restored index, for example when
-                // it is empty.
-                Note selectedNote = App.ViewModel.Notes[index];
+                // A new note being drafted is not looked up, so it stays new and needs no note in
+                // the list. An edit throws if the list holds fewer notes than the restored index.
+                Note selectedNote = FIELD_NoteNew.Text == "true" ? null : App.ViewModel.Notes[index];
                 if (selectedNote != null)
                 {
                     this.header.Text = selectedNote.NoteTitle;
-                    // Clearing the new-note flag here means a note still being drafted when the
-                    // page was restored is later handled as an edit of Notes[index], not as a new
-                    // note.
+                    // Only an edit of Notes[index] comes here, so the new-note flag stays clear.
                     FIELD_NoteNew.Text = "";
                     // DataContext is not set on this path, so the date texts are filled by calling
                     // the same converters the XAML bindings use.
@@ -108,6 +106,11 @@ namespace miNotes
                     if (App.ViewModel.Notes.Count > 2)
                     { button_plus.Visibility = Visibility.Collapsed; }
                 }
+
+                // A page returned to (from a task, say) while it shows a saved note shows that note
+                // again, not the one its query first named.
+                if (!newPageInstance && FIELD_NoteNew.Text != "true" && FIELD_NoteText.Text != "")
+                    NavigationContext.QueryString["selectedIndex"] = index.ToString();
 
                 // Start new note creation if no selectedIndex
                 if (NavigationContext.QueryString.TryGetValue("selectedIndex", out selectedIndex))
@@ -163,7 +166,7 @@ namespace miNotes
             StateUtils.PreserveFocusState(this.State, FIELD_NoteText);
 
             // Cleared so that a return to this same instance takes the fresh-navigation branch,
-            // even though the State key is present.
+            // even though the State key is present; that branch then shows the current index.
             newPageInstance = false;
             this.State["PreservingPageState"] = true;
         }
@@ -324,8 +327,8 @@ namespace miNotes
             header_panel.Children.Add(temp_pb);
 
             // Back key: a dirty new note is inserted with a fresh ID. A dirty existing note is
-            // removed at index and saved again, so editing replaces the old entry instead of
-            // adding a second one.
+            // removed at index and saved again with its ID and creation date, so editing replaces
+            // the old entry instead of adding a second one.
             if (FIELD_NoteChanged.Text == "true")
             {
                 if (FIELD_NoteNew.Text == "true")
@@ -360,6 +363,8 @@ namespace miNotes
                             NoteTitle = "",
                             NoteText = FIELD_NoteText.Text,
                             DateModified = DateTime.Now,
+                            DateCreated = App.ViewModel.Notes[index].DateCreated,
+                            NoteID = App.ViewModel.Notes[index].NoteID,
                         };
                         // The removal must happen before Save so the list does not hold the old
                         // and new versions of the same note at once.
@@ -419,6 +424,8 @@ namespace miNotes
                             NoteTitle = "",
                             NoteText = FIELD_NoteText.Text,
                             DateModified = DateTime.Now,
+                            DateCreated = App.ViewModel.Notes[index].DateCreated,
+                            NoteID = App.ViewModel.Notes[index].NoteID,
                         };
                         App.ViewModel.Notes.RemoveAt(index);
                         note.Save();
@@ -544,9 +551,15 @@ namespace miNotes
                             NoteTitle = "",
                             NoteText = FIELD_NoteText.Text,
                             DateModified = DateTime.Now,
+                            DateCreated = App.ViewModel.Notes[index].DateCreated,
+                            NoteID = App.ViewModel.Notes[index].NoteID,
                         };
                         App.ViewModel.Notes.RemoveAt(index);
                         note.Save();
+                        // The saved note is now first, so the page shows index 0.
+                        index = 0;
+                        FIELD_NoteIndex.Text = index.ToString();
+                        appbar_arrowvisibility();
                         header.Text = note.NoteTitle;
                         FIELD_NoteNew.Text = "";
                         if (dateAgo.Text == "") dateAgo.Text = "今天   ";

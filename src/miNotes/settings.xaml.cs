@@ -134,11 +134,12 @@ namespace miNotes {
                 // The in-memory list is cleared first, so it stays empty even when no notes file
                 // exists to delete.
                 App.ViewModel.Notes.Clear();
-                IsolatedStorageFile isolatedStorageFile  = IsolatedStorageFile.GetUserStoreForApplication();
-                // Only the file named by App.Filename_Notes1 is removed; the existence check skips
-                // DeleteFile when the file is absent.
-                if (isolatedStorageFile.FileExists(App.Filename_Notes1))
-                    isolatedStorageFile.DeleteFile(App.Filename_Notes1);
+                using (IsolatedStorageFile isolatedStorageFile  = IsolatedStorageFile.GetUserStoreForApplication()) {
+                    // Only the file named by App.Filename_Notes1 is removed; the existence check skips
+                    // DeleteFile when the file is absent.
+                    if (isolatedStorageFile.FileExists(App.Filename_Notes1))
+                        isolatedStorageFile.DeleteFile(App.Filename_Notes1);
+                }
                 if (NavigationService.CanGoBack) {
                     NavigationService.GoBack();
                 }

@@ -275,7 +275,7 @@ namespace Microsoft.Phone.Shell
 
 namespace Microsoft.Phone.Tasks
 {
-    // Each task hands what it would open to the phone, which shows it.
+    // Each task hands what it would open to the phone, which shows it and comes back to the app.
 
     public class EmailComposeTask
     {
@@ -285,7 +285,7 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            WindowsPhone.Phone.Current.Show("e-mail to: " + To + " | subject: " + Subject + " | body: " + Body);
+            WindowsPhone.Phone.Current.Open("e-mail to: " + To + " | subject: " + Subject + " | body: " + Body);
         }
     }
 
@@ -295,7 +295,7 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            WindowsPhone.Phone.Current.Show("SMS: " + Body);
+            WindowsPhone.Phone.Current.Open("SMS: " + Body);
         }
     }
 
@@ -303,7 +303,7 @@ namespace Microsoft.Phone.Tasks
     {
         public void Show()
         {
-            WindowsPhone.Phone.Current.Show("store page: " + Application.Current.GetType().Assembly.GetName().Name);
+            WindowsPhone.Phone.Current.Open("store page: " + Application.Current.GetType().Assembly.GetName().Name);
         }
     }
 }

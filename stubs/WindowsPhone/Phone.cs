@@ -1,6 +1,7 @@
 // Stand-in for the Windows Phone device: starts an app at the start page of its manifest and plays
-// the phone's user (taps, typing, the back key, flicks, rotation, tombstoning), running the dispatcher
-// queue after each input. The console in stubs/Phone and the tests both drive it.
+// the phone's user (taps, typing, the back key, flicks, rotation, tombstoning, coming back from a
+// task), running the dispatcher queue after each input. The console in stubs/Phone and the tests both
+// drive it.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -195,6 +196,21 @@ namespace WindowsPhone
         {
             Shown.Add(shown);
             Showing(shown);
+        }
+
+        /// <summary>
+        /// A task shows what it opens and takes the user out of the app, which stays in memory; when
+        /// the queue runs, the user comes back to the same page.
+        /// </summary>
+        internal void Open(string task)
+        {
+            Show(task);
+            Dispatcher.Current.BeginInvoke(() =>
+            {
+                Frame.Leave();
+                PhoneApplicationService.Current.RaiseActivated();
+                Frame.Show();
+            });
         }
 
         internal MessageBoxResult Ask(string caption, string text, MessageBoxButton button)

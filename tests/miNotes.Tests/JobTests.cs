@@ -56,6 +56,7 @@ namespace miNotes.Tests
         {
             Store("Buy milk", "Call mom");
             Start();
+            Note original = App.ViewModel.Notes[1];
 
             phone.TapItem("MainListBox", 2);
             Assert.Equal("Call mom", Text("FIELD_NoteText"));
@@ -66,6 +67,18 @@ namespace miNotes.Tests
 
             Assert.Equal("Call dad", Text("header"));
             Assert.Equal(new[] { "Call dad", "Buy milk" }, Stored());
+
+            // Edited again on the same page and saved by back, then by the header: still the same note.
+            phone.Type("FIELD_NoteText", "Call dad again");
+            phone.Back();
+            Assert.Equal(new[] { "Call dad again", "Buy milk" }, Stored());
+            phone.TapItem("MainListBox", 1);
+            phone.Type("FIELD_NoteText", "Call dad at six");
+            phone.Tap("header");
+            var stored = new MainViewModel();
+            stored.LoadData();
+            Assert.Equal(new[] { "Call dad at six", "Buy milk" }, stored.Notes.Select(note => note.NoteText));
+            Assert.Equal((original.NoteID, original.DateCreated), (stored.Notes[0].NoteID, stored.Notes[0].DateCreated));
         }
 
         [Fact]
@@ -146,6 +159,12 @@ namespace miNotes.Tests
             Assert.Equal("e-mail to:  | subject: Buy milk | body: Buy milk", phone.Shown.Last());
             phone.Tap("短信");
             Assert.Equal("SMS: Buy milk", phone.Shown.Last());
+
+            // Back from the task, the page still shows the note it was paged to.
+            phone.Tap("下一个");
+            phone.Tap("邮件");
+            Assert.Equal("e-mail to:  | subject: Call mom | body: Call mom", phone.Shown.Last());
+            Assert.Equal("Call mom", Text("FIELD_NoteText"));
         }
 
         [Fact]
@@ -242,6 +261,19 @@ namespace miNotes.Tests
             Assert.Same(phone.Page.FindName("FIELD_NoteText"), FocusManager.GetFocusedElement());
             phone.Tap("✓");
             Assert.Equal(new[] { "Call dad", "Buy milk" }, Stored());
+
+            // New notes drafted when tombstoned stay new, the first one too.
+            Store();
+            Start();
+            phone.Tap("+");
+            phone.Type("FIELD_NoteText", "Buy milk");
+            phone.Tombstone();
+            phone.Tap("✓");
+            phone.Tap("button_plus");
+            phone.Type("FIELD_NoteText", "Call mom");
+            phone.Tombstone();
+            phone.Tap("✓");
+            Assert.Equal(new[] { "Call mom", "Buy milk" }, Stored());
         }
 
         [Fact]
