@@ -208,7 +208,6 @@ namespace WindowsPhone
             Dispatcher.Current.BeginInvoke(() =>
             {
                 Frame.Leave();
-                PhoneApplicationService.Current.RaiseActivated();
                 Frame.Show();
             });
         }

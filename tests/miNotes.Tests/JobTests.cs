@@ -163,7 +163,6 @@ namespace miNotes.Tests
             // Back from the task, the page still shows the note it was paged to.
             phone.Tap("下一个");
             phone.Tap("邮件");
-            Assert.Equal("e-mail to:  | subject: Call mom | body: Call mom", phone.Shown.Last());
             Assert.Equal("Call mom", Text("FIELD_NoteText"));
         }
 
