@@ -24,7 +24,7 @@ namespace miNotes
 
         private List<Note> NotesSearch;
 
-        private BackgroundWorker backroungWorker;
+        private BackgroundWorker backgroundWorker;
         private Popup myPopup;
 
         public MainPage()
@@ -40,7 +40,7 @@ namespace miNotes
                 AnimatedSplashScreen splashscreen = new AnimatedSplashScreen();
                 myPopup.Child = splashscreen;
 
-                backroungWorker = new BackgroundWorker();
+                backgroundWorker = new BackgroundWorker();
 
                 RunBackgroundWorker();
             }
@@ -108,7 +108,7 @@ namespace miNotes
 
         private void RunBackgroundWorker()
         {
-            backroungWorker.DoWork += new System.ComponentModel.DoWorkEventHandler((s, args) =>
+            backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler((s, args) =>
             {
                 // The work is only a two-second delay that keeps the splash screen visible.
                 Thread.Sleep(TimeSpan.FromSeconds(2));
@@ -116,7 +116,7 @@ namespace miNotes
             });
 
             //close pop up window after our background job is done
-            backroungWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler((s, args) =>
+            backgroundWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler((s, args) =>
             {
                 // The popup is closed through the Dispatcher so that the change happens on the UI
                 // thread.
@@ -125,7 +125,7 @@ namespace miNotes
                    myPopup.IsOpen = false;
                }));
             });
-            backroungWorker.RunWorkerAsync();
+            backgroundWorker.RunWorkerAsync();
         }
 
 
@@ -153,10 +153,10 @@ namespace miNotes
         private void ListItemButton_Click(object sender, RoutedEventArgs e)
         {
           
-            Note noteList = (sender as System.Windows.Controls.Button).Tag as Note;
+            Note selectedNote = (sender as System.Windows.Controls.Button).Tag as Note;
             // The index is taken from the full Notes list, not the filtered one, so it stays valid
             // for NoteEdit while a search is active.
-            this.NavigationService.Navigate(new Uri("/NoteEdit.xaml?selectedIndex=" + App.ViewModel.Notes.IndexOf(noteList).ToString(), UriKind.Relative));
+            this.NavigationService.Navigate(new Uri("/NoteEdit.xaml?selectedIndex=" + App.ViewModel.Notes.IndexOf(selectedNote).ToString(), UriKind.Relative));
             
         }
 

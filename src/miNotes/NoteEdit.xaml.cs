@@ -319,12 +319,12 @@ namespace miNotes
         {
             header.Visibility = System.Windows.Visibility.Collapsed;
             header_info.Text = "正在返回...     ";
-            ProgressBar temp_pb = new ProgressBar();
-            temp_pb.IsIndeterminate = true;
+            ProgressBar progress_bar = new ProgressBar();
+            progress_bar.IsIndeterminate = true;
             SolidColorBrush solidColorBrushWhite = new SolidColorBrush();
             solidColorBrushWhite.Color = Color.FromArgb(255, 255, 255, 255); ;
-            temp_pb.Foreground = solidColorBrushWhite;
-            header_panel.Children.Add(temp_pb);
+            progress_bar.Foreground = solidColorBrushWhite;
+            header_panel.Children.Add(progress_bar);
 
             // Back key: a dirty new note is inserted with a fresh ID. A dirty existing note is
             // removed at index and saved again with its ID and creation date, so editing replaces
@@ -388,12 +388,12 @@ namespace miNotes
         private void button_notes_Click(object sender, EventArgs e)
         {
             header.Visibility = System.Windows.Visibility.Collapsed;
-            ProgressBar temp_pb = new ProgressBar();
-            temp_pb.IsIndeterminate = true;
+            ProgressBar progress_bar = new ProgressBar();
+            progress_bar.IsIndeterminate = true;
             SolidColorBrush solidColorBrushWhite = new SolidColorBrush();
             solidColorBrushWhite.Color = Color.FromArgb(255, 255, 255, 255); ;
-            temp_pb.Foreground = solidColorBrushWhite;
-            header_panel.Children.Add(temp_pb);
+            progress_bar.Foreground = solidColorBrushWhite;
+            header_panel.Children.Add(progress_bar);
 
             if (FIELD_NoteChanged.Text == "true")
             {

@@ -54,9 +54,9 @@ namespace miNotes {
             header_info.Text = "正在返回...     ";
             ProgressBar progress_bar = new ProgressBar();
             progress_bar.IsIndeterminate = true;
-            SolidColorBrush Bgcolor = new SolidColorBrush();
-            Bgcolor.Color = System.Windows.Media.Color.FromArgb(255, 255, 255, 255);
-            progress_bar.Foreground = Bgcolor;
+            SolidColorBrush solidColorBrushWhite = new SolidColorBrush();
+            solidColorBrushWhite.Color = System.Windows.Media.Color.FromArgb(255, 255, 255, 255);
+            progress_bar.Foreground = solidColorBrushWhite;
             // A new bar is appended on every call, so repeated presses before the page leaves
             // stack several bars in header_panel.
             header_panel.Children.Add(progress_bar);
@@ -86,9 +86,9 @@ namespace miNotes {
             header_info.Text = "正在返回...     ";
             ProgressBar progress_bar = new ProgressBar();
             progress_bar.IsIndeterminate = true;
-            SolidColorBrush Bgcolor = new SolidColorBrush();
-            Bgcolor.Color = System.Windows.Media.Color.FromArgb(255, 255, 255, 255);
-            progress_bar.Foreground = Bgcolor;
+            SolidColorBrush solidColorBrushWhite = new SolidColorBrush();
+            solidColorBrushWhite.Color = System.Windows.Media.Color.FromArgb(255, 255, 255, 255);
+            progress_bar.Foreground = solidColorBrushWhite;
             header_panel.Children.Add(progress_bar);
 
             // When this page was opened without a back entry, such as the first page shown, it
