@@ -19,8 +19,7 @@ public static class BinarySerializerExtensions
     {
         // Layout: an Int32 count followed by each item's own Write output. ReadList expects
         // exactly this order.
-        int count = list.Count;
-        writer.Write(count);
+        writer.Write(list.Count);
         foreach (T serializable in list)
         {
             serializable.Write(writer);

@@ -228,8 +228,7 @@ namespace miNotes
             // three notes.
             if (app.isTrial && (App.ViewModel.Notes.Count > 2))
             {
-                string messagebox1 = Application.Current.Resources["Global_TrialModeMessage"] as string;
-                MessageBoxResult messageBoxResult = MessageBox.Show(messagebox1, "试用模式      ", MessageBoxButton.OKCancel);
+                MessageBoxResult messageBoxResult = MessageBox.Show(Application.Current.Resources["Global_TrialModeMessage"] as string, "试用模式      ", MessageBoxButton.OKCancel);
                 if (messageBoxResult == MessageBoxResult.OK)
                 {
                     var marketplaceDetailTask = new MarketplaceDetailTask();

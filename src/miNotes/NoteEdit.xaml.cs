@@ -84,12 +84,10 @@ namespace miNotes
                     FIELD_NoteNew.Text = "";
                     // DataContext is not set on this path, so the date texts are filled by calling
                     // the same converters the XAML bindings use.
-                    Converter_RelativeDateTime converter = new Converter_RelativeDateTime();
-                    Object value = converter.Convert(selectedNote.DateModified, typeof(string), null, CultureInfo.CurrentCulture);
-                    dateAgo.Text = value.ToString();
-                    Converter_FormatString converter2 = new Converter_FormatString();
-                    Object value2 = converter2.Convert(selectedNote.DateModified, typeof(string), "{0:M}", CultureInfo.CurrentCulture);
-                    dateCreated.Text = value2.ToString();
+                    Converter_RelativeDateTime relativeDateTimeConverter = new Converter_RelativeDateTime();
+                    dateAgo.Text = relativeDateTimeConverter.Convert(selectedNote.DateModified, typeof(string), null, CultureInfo.CurrentCulture).ToString();
+                    Converter_FormatString formatStringConverter = new Converter_FormatString();
+                    dateCreated.Text = formatStringConverter.Convert(selectedNote.DateModified, typeof(string), "{0:M}", CultureInfo.CurrentCulture).ToString();
                 }
             }
 
@@ -273,8 +271,7 @@ namespace miNotes
             // restores the right note.
             FIELD_NoteIndex.Text = index.ToString();
             button_done.Visibility = Visibility.Visible;
-            GridLength myheight = new GridLength(0);
-            ContentGrid_Row0.Height = myheight;
+            ContentGrid_Row0.Height = new GridLength(0);
                 
             if (this.Orientation.ToString() == "Portrait" || this.Orientation.ToString() == "PortraitUp" || this.Orientation.ToString() == "PortraitDown")
             {
@@ -322,7 +319,7 @@ namespace miNotes
             ProgressBar progress_bar = new ProgressBar();
             progress_bar.IsIndeterminate = true;
             SolidColorBrush solidColorBrushWhite = new SolidColorBrush();
-            solidColorBrushWhite.Color = Color.FromArgb(255, 255, 255, 255); ;
+            solidColorBrushWhite.Color = Color.FromArgb(255, 255, 255, 255);
             progress_bar.Foreground = solidColorBrushWhite;
             header_panel.Children.Add(progress_bar);
 
@@ -391,7 +388,7 @@ namespace miNotes
             ProgressBar progress_bar = new ProgressBar();
             progress_bar.IsIndeterminate = true;
             SolidColorBrush solidColorBrushWhite = new SolidColorBrush();
-            solidColorBrushWhite.Color = Color.FromArgb(255, 255, 255, 255); ;
+            solidColorBrushWhite.Color = Color.FromArgb(255, 255, 255, 255);
             progress_bar.Foreground = solidColorBrushWhite;
             header_panel.Children.Add(progress_bar);
 

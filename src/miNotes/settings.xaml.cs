@@ -22,20 +22,19 @@ namespace miNotes {
         /// or the indexing throws.
         /// </summary>
         private void Page_Loaded(object sender, RoutedEventArgs e) {
-            var appName = Assembly.GetExecutingAssembly().FullName.Split(',')[0].ToString();
+            var appName = Assembly.GetExecutingAssembly().FullName.Split(',')[0];
             // Second comma field is "Version=x.y.z.w"; splitting on '=' keeps only "x.y.z.w".
-            var appRevision = Assembly.GetExecutingAssembly().FullName.Split(',')[1].Split('=')[1].ToString();
+            var appRevision = Assembly.GetExecutingAssembly().FullName.Split(',')[1].Split('=')[1];
             var modeName = (((App)Application.Current).isTrial) ? "试用   " : "完全  ";
 
             settings_appname.Text = appName;
             settings_appversion.Text = "版本:      " + appRevision + " 模式:   " + modeName;
 
             // Display the copyright message of the application.
-            DateTime thisDate = DateTime.Now;
             string copyrightMessage = Application.Current.Resources["Global_CopyrightMessage"] as string;
             // The year is read from the device clock on every load, so it follows the current date
             // rather than a fixed year.
-            settings_appcopyright.Text = copyrightMessage + " " + thisDate.Year;
+            settings_appcopyright.Text = copyrightMessage + " " + DateTime.Now.Year;
 
             // Display the support email address
             string supportEmail = Application.Current.Resources["Global_SupportEmail"] as string;
@@ -112,7 +111,7 @@ namespace miNotes {
 
             // Set the support email address from the application resources
             email.To = Application.Current.Resources["Global_SupportEmail"] as string;
-            string appName = Assembly.GetExecutingAssembly().FullName.Split(',')[0].ToString();
+            string appName = Assembly.GetExecutingAssembly().FullName.Split(',')[0];
             // Subject starts with the assembly name followed by ": ", leaving the rest to the
             // user.
             email.Subject = appName + ": ";
